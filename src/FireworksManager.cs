@@ -722,7 +722,7 @@ public class FireworksManager : MonoBehaviour
         int count = fireworkPool.activePool.Count;
         for (int i = 0; i < count; i++)
         {
-            StartCoroutine(fireworkPool.activePool[i].GetComponent<Firework>().ReturnFirework());
+            StartCoroutine(fireworkPool.activePool[i].GetComponent<Firework>().ReturnFirework(0f));
         }
     }
 

@@ -59,7 +59,7 @@ public class CustomizedFireworkPattern
     public FireworkPattern pattern;
     public int numberOfFireworks;
 
-    public List<FireworkType> fireworkOrder;
+    public List<FireworkType> fireworkOrder = new List<FireworkType>();
 
     /// <summary>
     /// Keeps fireworkOrder exactly numberOfFireworks long, e.g. 3 fireworks with order N gives

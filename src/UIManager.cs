@@ -656,7 +656,7 @@ public class UIManager : MonoBehaviour
 	} 
 
     //Simple level shake
-    internal void ShakeSkyline(float duration, float strength, int vibrato, float randomness) {
+    internal void ShakeSkyline(float duration, float strength, int vibrato, float randomness = 90f) {
 		skylineContainer.DOShakeAnchorPos(duration, strength, vibrato, randomness).OnComplete(() => {
 			// Position is snapped back to zero after the shake so that random offsets do not build
 			// up over repeated shakes.

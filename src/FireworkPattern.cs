@@ -1,0 +1,27 @@
+public enum FireworkPattern
+{
+    None,
+    Random,
+    Shape_A,
+    Shape_V,
+    Fan,
+    DiagonalLeft,
+    DiagonalRight,
+    Horizontal,
+    Burst,
+    Shape_S,
+    Shape_Reverse_S,
+    Shape_Wave,
+    Circle_6,
+    Circle_8,
+    Spiral_8,
+    Show_5,
+    Show_9,
+    Lightning_7,
+    Diagonal_Flipped_6,
+    Diagonal_Flipped_9,
+    Diagonal_6,
+    Diagonal_9,
+    Low_High_6,
+    Show_Rotated_6
+}
