@@ -75,5 +75,6 @@ public abstract class GameTest : IDisposable
     {
         File.Delete(prefs);
         Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+        Assert.Empty(Host.errors);
     }
 }
