@@ -92,7 +92,7 @@ public static class Scene
 
         Button start = Child("start", ui.mainMenu).gameObject.AddComponent<Button>();
         start.onClick.AddListener(() => GameManager.Instance.TapToStart());
-        Button shop = Child("shop", ui.mainMenu).gameObject.AddComponent<Button>();
+        Button shop = Child("shop", ui.shopContainer).gameObject.AddComponent<Button>();
         shop.onClick.AddListener(ui.ShowHideShop);
         ui.pauseButton.GetComponent<Button>().onClick.AddListener(() => GameManager.Instance.Pause());
         ui.pausePanel.gameObject.AddComponent<Button>().onClick.AddListener(() => GameManager.Instance.Resume());
