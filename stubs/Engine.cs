@@ -57,18 +57,20 @@ namespace UnityEngine
         internal static void Activate(GameObject go)
         {
             if (loading || !go.activeInHierarchy || !objects.Contains(go)) return;
-            foreach (MonoBehaviour b in go.GetComponentsInChildren<MonoBehaviour>(false).OrderBy(Order).ToList())
+            foreach (MonoBehaviour b in go.GetComponentsInChildren<MonoBehaviour>(false).OrderBy(Order).ToList()) Wake(b);
+        }
+
+        static void Wake(MonoBehaviour b)
+        {
+            if (!b.awoken)
             {
-                if (!b.awoken)
-                {
-                    b.awoken = true;
-                    Call(b, "Awake");
-                }
-                if (b.enabled && !b.onEnableCalled && b.gameObject.activeInHierarchy)
-                {
-                    b.onEnableCalled = true;
-                    Call(b, "OnEnable");
-                }
+                b.awoken = true;
+                Call(b, "Awake");
+            }
+            if (b.enabled && !b.onEnableCalled && b.gameObject.activeInHierarchy)
+            {
+                b.onEnableCalled = true;
+                Call(b, "OnEnable");
             }
         }
 
@@ -86,7 +88,7 @@ namespace UnityEngine
             loading = true;
             build();
             loading = false;
-            foreach (GameObject go in objects.ToList()) Activate(go);
+            foreach (MonoBehaviour b in Live()) Wake(b);
         }
 
         internal static GameObject Copy(GameObject source, Dictionary<Object, Object> map)
