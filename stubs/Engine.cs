@@ -244,9 +244,10 @@ namespace UnityEngine
         /// <summary>Clicks the active, interactable button of that name.</summary>
         public static bool Press(string name)
         {
-            GameObject go = Engine.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy && g.GetComponent<Button>() != null && g.GetComponent<Button>().interactable);
-            if (go == null) return false;
-            go.GetComponent<Button>().onClick.Invoke();
+            GameObject go = GameObject.Find(name);
+            Button button = go == null ? null : go.GetComponent<Button>();
+            if (button == null || !button.interactable) return false;
+            button.onClick.Invoke();
             return true;
         }
 

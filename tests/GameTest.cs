@@ -19,6 +19,7 @@ public abstract class GameTest : IDisposable
     {
         Console.SetOut(log);
         UnityEngine.Random.InitState(7);
+        Host.errors.Clear();
     }
 
     protected void Load(bool tutorialDone = true, int coins = 0, bool demo = false)

@@ -355,19 +355,20 @@ public class JobTests : GameTest
         Host.Wait(1.5f);
         Host.Press("shop");
         Host.Wait(0.6f);
-        int page = ShopManager.Instance.skylineShopItems.FindIndex(s => s.itemName == "DESERT");
-        Host.Drag(Scene.shopList, new Vector2(Scene.shopList.content.anchoredPosition.x - page * Scene.PageWidth, 0f) - Scene.shopList.content.anchoredPosition);
+        ShopManager shop = ShopManager.Instance;
+        SkylineShopItem other = shop.skylines.First(s => !s.isLocked && s.name != shop.GetSelectedSkyline());
+        int page = shop.skylineShopItems.FindIndex(s => s.id == other.id);
+        Host.Drag(Scene.shopList, new Vector2(-page * Scene.PageWidth - Scene.shopList.content.anchoredPosition.x, 0f));
         Host.Wait(0.5f);
 
-        SkylineShopItem desert = ShopManager.Instance.skylines[2];
-        Assert.Equal(desert.parallax, ui.currentBackground);
-        Assert.True(desert.parallax.gameObject.activeSelf);
-        Assert.Equal(desert.logoReplacement, ui.logo1.sprite);
-        Assert.Equal(desert.fireworkColors, ColorManager.Instance.fireworkColors);
+        Assert.Equal(other.parallax, ui.currentBackground);
+        Assert.True(other.parallax.gameObject.activeSelf);
+        Assert.Equal(other.logoReplacement, ui.logo1.sprite);
+        Assert.Equal(other.fireworkColors, ColorManager.Instance.fireworkColors);
         Host.Press("shop");
         Host.Wait(0.6f);
         StartGame();
-        Assert.Contains("[analytics] design Skyline:DESERT 1", log.ToString());
+        Assert.Contains("[analytics] design Skyline:" + other.name + " 1", log.ToString());
     }
 
     [Fact]
