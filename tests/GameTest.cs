@@ -22,11 +22,13 @@ public abstract class GameTest : IDisposable
         Host.errors.Clear();
     }
 
-    protected void Load(bool tutorialDone = true, int coins = 0, bool demo = false)
+    protected void Load(bool tutorialDone = true, int coins = 0, bool demo = false, int highscore = 0, int unlockedSkyline = 0)
     {
         Host.Reset(prefs);
         if (tutorialDone) PlayerPrefs.SetInt("tutorial_done", 1);
         if (coins > 0) PlayerPrefs.SetInt("coins", coins);
+        if (highscore > 0) PlayerPrefs.SetInt("highscore", highscore);
+        if (unlockedSkyline > 0) PlayerPrefs.SetInt("skyline_unlocked_" + unlockedSkyline, 1);
         Scene.Load(demo);
         Host.Wait(1.5f);
         Assert.Equal(GameState.Menu, GameManager.Instance.currentState);

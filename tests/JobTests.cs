@@ -12,13 +12,8 @@ public class JobTests : GameTest
     [Fact]
     public void LaunchShowsTheMainMenuWithSavedCoinsAndHighscore()
     {
-        Host.Reset(prefs);
-        PlayerPrefs.SetInt("coins", 1234);
-        PlayerPrefs.SetInt("highscore", 56789);
-        Scene.Load(false);
-        Host.Wait(1.5f);
+        Load(coins: 1234, highscore: 56789);
 
-        Assert.Equal(GameState.Menu, game.currentState);
         Assert.Contains("[ads] banner shown", log.ToString());
         Assert.Equal("1,234", ui.coinLabels[0].text);
         Assert.Equal("56,789", ui.highscoreLabels[0].text);
@@ -348,11 +343,7 @@ public class JobTests : GameTest
     [Fact]
     public void ACentredUnlockedSkylineBecomesBackgroundLogoAndColours()
     {
-        Host.Reset(prefs);
-        PlayerPrefs.SetInt("tutorial_done", 1);
-        PlayerPrefs.SetInt("skyline_unlocked_2", 1);
-        Scene.Load(false);
-        Host.Wait(1.5f);
+        Load(unlockedSkyline: 2);
         Host.Press("shop");
         Host.Wait(0.6f);
         ShopManager shop = ShopManager.Instance;

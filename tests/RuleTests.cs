@@ -185,10 +185,7 @@ public class RuleTests : GameTest
     [Fact]
     public void TheShopSortsItsItemsShufflesToAnotherSkylineAndSellsOnlyWhatIsLeft()
     {
-        Host.Reset(prefs);
-        PlayerPrefs.SetInt("skyline_unlocked_2", 1);
-        Scene.Load(false);
-        Host.Wait(1.5f);
+        Load(unlockedSkyline: 2);
         ShopManager shop = ShopManager.Instance;
 
         Assert.Equal(new[] { "CITY", "DESERT", "HARBOR", "COMING SOON" }, shop.skylineShopItems.Select(s => s.itemName));
