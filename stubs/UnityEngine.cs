@@ -429,11 +429,10 @@ namespace UnityEngine
     {
         Color startColor;
         float startSize = 1f, startSpeed = 5f;
-        internal bool isPlaying;
 
         public MainModule main { get { return new MainModule { system = this }; } }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
         public void Clear(bool withChildren = true) { }
 
         public struct MainModule

@@ -14,6 +14,8 @@ public abstract class GameTest : IDisposable
 {
     protected readonly string prefs = Path.GetTempFileName();
     protected readonly StringWriter log = new StringWriter();
+    protected GameManager game { get { return GameManager.Instance; } }
+    protected UIManager ui { get { return UIManager.Instance; } }
 
     protected GameTest()
     {

@@ -6,9 +6,6 @@ using Xunit;
 /// <summary>One short test for each job of the game, run as the start runs it.</summary>
 public class JobTests : GameTest
 {
-    UIManager ui { get { return UIManager.Instance; } }
-    GameManager game { get { return GameManager.Instance; } }
-
     [Fact]
     public void LaunchShowsTheMainMenuWithSavedCoinsAndHighscore()
     {

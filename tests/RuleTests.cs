@@ -8,7 +8,6 @@ using Xunit;
 public class RuleTests : GameTest
 {
     FireworksManager fireworks { get { return FireworksManager.Instance; } }
-    GameManager game { get { return GameManager.Instance; } }
 
     [Fact]
     public void ThePerfectHitThresholdFollowsTheTableThenGrowsByOneThenByThree()
