@@ -90,6 +90,10 @@ public class FireworksManager : MonoBehaviour
         spawnTimer = timeBetweenSpawns;
         perfectHitCounter = 0;
         perfectHitThreshold = GetPerfectHitThreshold();
+        levelUp = false;
+        spawnedLevelUpFirework = false;
+        levelUpTimerbefor = 1.4f;
+        levelUpTimerAfter = 2.4f;
     }
 
     private void OnValidate()
@@ -291,6 +295,10 @@ public class FireworksManager : MonoBehaviour
         f.myIndicator = indicator.GetComponent<Image>();
 
         f.type = type;
+        if(type == FireworkType.Random)
+        {
+            f.type = Random.Range(0f, 100f) > 80f ? FireworkType.Coin : FireworkType.Normal;
+        }
         // Outside Playing and Tutorial the firework is taken from the pool and typed but is
         // neither positioned nor fired.
         if (GameManager.Instance.currentState == GameState.Playing)
@@ -349,13 +357,17 @@ public class FireworksManager : MonoBehaviour
             GameObject indicator = indicatorPool.GetObject();
             Firework f = fireworkObject.GetComponent<Firework>();
             f.type = toSpawn[i];
-            // A Random type becomes a Coin about 20% of the time and otherwise stays Random.
+            // A Random type becomes a Coin about 20% of the time and otherwise a Normal firework.
             if(f.type == FireworkType.Random)
             {
                 float rand1 = Random.Range(0f, 100f);
                 if(rand1 > 80f)
                 {
                     f.type = FireworkType.Coin;
+                }
+                else
+                {
+                    f.type = FireworkType.Normal;
                 }
             }
             if (rand == 0)

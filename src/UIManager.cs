@@ -156,13 +156,13 @@ public class UIManager : MonoBehaviour
 		shopContainer.DOAnchorPosY(385, 0.25f).SetEase(Ease.InBack);
 		yield return new WaitForSeconds(0.1f);
 		currentBackground.FoldOut();
-		ShowHUD();
 
 		if (PlayerPrefs.GetInt("tutorial_done", 0) == 0) {
 			GameManager.Instance.SetCurrentGameState(GameState.Tutorial);
 		} else {
 			GameManager.Instance.SetCurrentGameState(GameState.Playing);
 		}
+		ShowHUD();
 	}
 
     internal void SetCoinLabels(int coins) {

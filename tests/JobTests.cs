@@ -50,6 +50,7 @@ public class JobTests : GameTest
         Assert.Equal(0f, first.transform.position.x);
         Assert.Equal(0f, first.GetComponent<Rigidbody2D>().velocity.x);
         Host.Wait(0.3f);
+        Assert.False(ui.pauseButton.GetComponent<Button>().interactable);
         Host.Tap(first.transform.position);
         Assert.Equal(0, game.score);
 
@@ -88,7 +89,7 @@ public class JobTests : GameTest
     public void TappingAFireworkAtTheTopIsPerfect()
     {
         Load();
-        OnlySingle();
+        OnlySingle(FireworkType.Random);
         StartGame();
         Until(() => InFlight().Length > 0);
         Vector2 skyline = ui.skylineContainer.anchoredPosition;
@@ -252,6 +253,7 @@ public class JobTests : GameTest
         {
             StartGame();
             FireworksManager.Instance.IncreaseDifficulty();
+            GameManager.Instance.IncreaseDecreaseProgression(3f);
             GameManager.Instance.IncreaseDecreaseScore(5);
             ui.DecreaseIncreaseLifes(-3);
             Host.Press("retryButton");
@@ -268,6 +270,7 @@ public class JobTests : GameTest
         }
         StartGame();
         Assert.Equal(GameState.Playing, GameManager.Instance.currentState);
+        Until(() => InFlight().Length > 0, 1f);
     }
 
     [Fact]
