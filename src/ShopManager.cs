@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -117,7 +116,14 @@ public class ShopManager : MonoBehaviour
     /// </summary>
     internal void BuyRandomItem()
     {
-        List<SkylineShopItem> locked = skylines.Where(s => s.isLocked && s.name != "COMING SOON").ToList();
+        List<SkylineShopItem> locked = new List<SkylineShopItem>();
+        for (int i = 0; i < skylines.Count; i++)
+        {
+            if (skylines[i].isLocked && skylines[i].name != "COMING SOON")
+            {
+                locked.Add(skylines[i]);
+            }
+        }
 
         if (GameManager.Instance.coins < price || locked.Count == 0)
             return;
@@ -126,7 +132,7 @@ public class ShopManager : MonoBehaviour
         bought.isLocked = false;
         PlayerPrefs.SetInt("skyline_unlocked_" + bought.id, 1);
 
-        ShopItem item = skylineShopItems.First(s => s.id == bought.id);
+        ShopItem item = skylineShopItems.Find(s => s.id == bought.id);
         item.isLocked = false;
         item.CheckLock();
 
@@ -140,7 +146,14 @@ public class ShopManager : MonoBehaviour
     /// </summary>
     internal void ShuffleSkyline(BackgroundParallax current)
     {
-        List<SkylineShopItem> unlocked = skylines.Where(s => !s.isLocked && s.name != "COMING SOON").ToList();
+        List<SkylineShopItem> unlocked = new List<SkylineShopItem>();
+        for (int i = 0; i < skylines.Count; i++)
+        {
+            if (!skylines[i].isLocked && skylines[i].name != "COMING SOON")
+            {
+                unlocked.Add(skylines[i]);
+            }
+        }
 
         if (unlocked.Count > 1)
         {
@@ -155,12 +168,17 @@ public class ShopManager : MonoBehaviour
     /// </summary>
     internal void ReorderSkylineItems()
     {
-        skylineShopItems = skylineShopItems.OrderBy(s => s.itemName == "COMING SOON" ? 2 : s.isLocked ? 1 : 0).ThenBy(s => s.id).ToList();
+        skylineShopItems.Sort((a, b) => Rank(a) != Rank(b) ? Rank(a) - Rank(b) : a.id - b.id);
 
         for (int i = 0; i < skylineShopItems.Count; i++)
         {
             skylineShopItems[i].transform.SetSiblingIndex(i);
         }
+    }
+
+    static int Rank(ShopItem item)
+    {
+        return item.itemName == "COMING SOON" ? 2 : item.isLocked ? 1 : 0;
     }
 
     internal void UpdateSkylineScrollList()

@@ -29,15 +29,7 @@ namespace DG.Tweening
         internal Func<Action<float>> startUp;
         Action<float> apply;
 
-        public void Kill(bool complete = false)
-        {
-            if (killed) return;
-            killed = true;
-            if (!complete) return;
-            if (!started) apply = startUp();
-            apply(Evaluate(1f));
-            if (onComplete != null) onComplete();
-        }
+        public void Kill() { killed = true; }
 
         internal void Update(float dt)
         {
@@ -128,7 +120,7 @@ namespace DG.Tweening
             return Play(null, duration, () => { int from = getter(); return t => setter(Mathf.RoundToInt(Mathf.LerpUnclamped(from, endValue, t))); });
         }
 
-        /// <summary>Kills the tweens with that id or target.</summary>
+        /// <summary>Kills the tweens with that id or target, without completing them.</summary>
         public static int Kill(object targetOrId, bool complete = false)
         {
             int killed = 0;
@@ -136,7 +128,7 @@ namespace DG.Tweening
             {
                 if (!tween.killed && (Equals(tween.id, targetOrId) || ReferenceEquals(tween.target, targetOrId)))
                 {
-                    tween.Kill(complete);
+                    tween.Kill();
                     killed++;
                 }
             }
@@ -236,6 +228,6 @@ namespace DG.Tweening
             });
         }
 
-        public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target, complete); }
+        public static int DOKill(this Component target) { return DOTween.Kill(target); }
     }
 }

@@ -127,13 +127,6 @@ namespace UnityEngine
                         foreach (object item in list) copy.Add(item is Object i && map.TryGetValue(i, out target) ? target : item);
                         field.SetValue(clone, copy);
                     }
-                    else if (value is Array array && typeof(Object).IsAssignableFrom(field.FieldType.GetElementType()))
-                    {
-                        var copy = (Array)array.Clone();
-                        for (int i = 0; i < copy.Length; i++)
-                            if (copy.GetValue(i) is Object item && map.TryGetValue(item, out target)) copy.SetValue(target, i);
-                        field.SetValue(clone, copy);
-                    }
                 }
             }
         }
@@ -158,7 +151,6 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             frame++;
-            Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
 
@@ -179,8 +171,8 @@ namespace UnityEngine
                 foreach (MonoBehaviour b in Live()) if (b.started && Running(b)) Call(b, "FixedUpdate");
                 foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
                 {
-                    if (body.bodyType == RigidbodyType2D.Dynamic) body.velocity += Physics2D.gravity * body.gravityScale * Time.fixedDeltaTime;
-                    if (body.bodyType != RigidbodyType2D.Static) body.transform.position += (Vector3)(body.velocity * Time.fixedDeltaTime);
+                    if (body.bodyType == RigidbodyType2D.Dynamic) body.velocity += Physics2D.gravity * Time.fixedDeltaTime;
+                    body.transform.position += (Vector3)(body.velocity * Time.fixedDeltaTime);
                 }
             }
 
@@ -208,7 +200,7 @@ namespace UnityEngine
         public static List<Exception> errors { get { return Engine.errors; } }
 
         /// <summary>Ends the scene and starts anew, with PlayerPrefs kept in the given file.</summary>
-        public static void Reset(string playerPrefsFile, int screenWidth = 1080, int screenHeight = 1920)
+        public static void Reset(string playerPrefsFile)
         {
             foreach (GameObject go in Engine.objects) go.destroyed = true;
             Engine.objects.Clear();
@@ -217,15 +209,13 @@ namespace UnityEngine
             Input.touches.Clear();
             Time.timeScale = 1f;
             Time.time = 0f;
-            Screen.width = screenWidth;
-            Screen.height = screenHeight;
             PlayerPrefs.Reload(playerPrefsFile);
         }
 
         /// <summary>Builds a scene as Unity loads one: the scripts wake once all of it stands.</summary>
         public static void Load(Action build) { Engine.Load(build); }
 
-        public static void Step(float dt = FrameTime) { Engine.Step(dt); }
+        public static void Step() { Engine.Step(FrameTime); }
 
         /// <summary>Runs frames for the given seconds of real time.</summary>
         public static void Wait(float seconds)

@@ -31,12 +31,10 @@ namespace UnityEngine
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
     }
 
+    /// <summary>Nothing reads a rotation back, so none is kept.</summary>
     public struct Quaternion
     {
-        public float angle;
-        public Vector3 axis;
-        public static Quaternion identity { get { return new Quaternion { axis = Vector3.forward }; } }
-        public static Quaternion AngleAxis(float angle, Vector3 axis) { return new Quaternion { angle = angle, axis = axis }; }
+        public static Quaternion AngleAxis(float angle, Vector3 axis) { return new Quaternion(); }
     }
 
     public struct Color

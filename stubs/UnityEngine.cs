@@ -31,34 +31,25 @@ namespace UnityEngine
         public override int GetHashCode() { return base.GetHashCode(); }
 
         /// <summary>Copies the object with its children and components; references inside the copy point into the copy.</summary>
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        public static GameObject Instantiate(GameObject original, Transform parent)
         {
-            GameObject source = original is Component c ? c.gameObject : (GameObject)(Object)original;
             var map = new Dictionary<Object, Object>();
-            GameObject copy = Engine.Copy(source, map);
+            GameObject copy = Engine.Copy(original, map);
             foreach (Object clone in map.Values.ToList()) Engine.Remap(clone, map);
-            copy.name = source.name + "(Clone)";
+            copy.name = original.name + "(Clone)";
             copy.transform.SetParent(parent, false);
             Engine.Activate(copy);
-            return (T)map[original];
+            return copy;
         }
 
-        public static void Destroy(Object obj)
+        public static void Destroy(GameObject go)
         {
-            if (obj is GameObject go)
+            go.SetActive(false);
+            go.transform.SetParent(null, true);
+            foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
             {
-                go.SetActive(false);
-                go.transform.SetParent(null, true);
-                foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
-                {
-                    t.gameObject.destroyed = true;
-                    Engine.objects.Remove(t.gameObject);
-                }
-            }
-            else if (obj is Component c)
-            {
-                c.destroyed = true;
-                c.gameObject.components.Remove(c);
+                t.gameObject.destroyed = true;
+                Engine.objects.Remove(t.gameObject);
             }
         }
 
@@ -66,8 +57,6 @@ namespace UnityEngine
         {
             return Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
         }
-
-        public override string ToString() { return name; }
     }
 
     public sealed class GameObject : Object
@@ -81,7 +70,6 @@ namespace UnityEngine
             this.name = name;
             Attach(types.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform());
             Engine.objects.Add(this);
-            foreach (Type type in types.Where(t => !typeof(Transform).IsAssignableFrom(t))) AddComponent(type);
         }
 
         internal GameObject() { }
@@ -172,7 +160,7 @@ namespace UnityEngine
     public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
-        internal override bool isDestroyed { get { return destroyed || gameObject.destroyed; } }
+        internal override bool isDestroyed { get { return gameObject.destroyed; } }
         public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
@@ -219,7 +207,7 @@ namespace UnityEngine
         internal List<Transform> children = new List<Transform>();
         public Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
-        public Quaternion rotation = Quaternion.identity;
+        public Quaternion rotation;
 
         public Vector3 position
         {
@@ -228,7 +216,7 @@ namespace UnityEngine
         }
 
         internal float lossyScale { get { return localScale.x * (parent == null ? 1f : parent.lossyScale); } }
-        public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
+        public Transform parent { get { return parentTransform; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
 
@@ -261,7 +249,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
@@ -269,8 +256,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; internal set; } = 1080;
-        public static int height { get; internal set; } = 1920;
+        public static int width { get; } = 1080;
+        public static int height { get; } = 1920;
     }
 
     public static class Application
@@ -341,7 +328,7 @@ namespace UnityEngine
         public Vector2 position;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary }
 
     public class Camera : Behaviour
     {
@@ -365,13 +352,12 @@ namespace UnityEngine
         }
     }
 
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+    public enum RigidbodyType2D { Dynamic, Kinematic }
 
     public class Rigidbody2D : Component
     {
         public RigidbodyType2D bodyType;
         public Vector2 velocity;
-        public float gravityScale = 1f;
     }
 
     public class Collider2D : Behaviour { }
@@ -427,20 +413,17 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        Color startColor;
-        float startSize = 1f, startSpeed = 5f;
-
-        public MainModule main { get { return new MainModule { system = this }; } }
+        public MainModule main { get { return new MainModule(); } }
         public void Play() { }
         public void Stop() { }
         public void Clear(bool withChildren = true) { }
 
+        /// <summary>Nothing draws particles, so the settings are taken and not kept.</summary>
         public struct MainModule
         {
-            internal ParticleSystem system;
-            public Color startColor { get { return system.startColor; } set { system.startColor = value; } }
-            public float startSize { get { return system.startSize; } set { system.startSize = value; } }
-            public float startSpeed { get { return system.startSpeed; } set { system.startSpeed = value; } }
+            public Color startColor { set { } }
+            public float startSize { set { } }
+            public float startSpeed { set { } }
         }
     }
 

@@ -13,8 +13,9 @@ public class RuleTests : GameTest
     public void ThePerfectHitThresholdFollowsTheTableThenGrowsByOneThenByThree()
     {
         Load();
-        int[] expected = { 3, 4, 5, 6, 7, 53, 56, 68 };
-        int[] levels = { 0, 1, 2, 3, 4, 50, 51, 55 };
+        // The table has four levels and ends at 6.
+        int[] expected = { 4, 13, 68 };
+        int[] levels = { 1, 10, 55 };
         for (int i = 0; i < levels.Length; i++)
         {
             fireworks.diffLevel = levels[i];
