@@ -112,18 +112,27 @@ public class ShopManager : MonoBehaviour
     }
 
     /// <summary>
+    /// The locked or the unlocked skylines, never "COMING SOON".
+    /// </summary>
+    List<SkylineShopItem> GetSkylines(bool locked)
+    {
+        List<SkylineShopItem> found = new List<SkylineShopItem>();
+        for (int i = 0; i < skylines.Count; i++)
+        {
+            if (skylines[i].isLocked == locked && skylines[i].name != "COMING SOON")
+            {
+                found.Add(skylines[i]);
+            }
+        }
+        return found;
+    }
+
+    /// <summary>
     /// Pays the price for one random locked skyline, never "COMING SOON", and moves the list to it.
     /// </summary>
     internal void BuyRandomItem()
     {
-        List<SkylineShopItem> locked = new List<SkylineShopItem>();
-        for (int i = 0; i < skylines.Count; i++)
-        {
-            if (skylines[i].isLocked && skylines[i].name != "COMING SOON")
-            {
-                locked.Add(skylines[i]);
-            }
-        }
+        List<SkylineShopItem> locked = GetSkylines(true);
 
         if (GameManager.Instance.coins < price || locked.Count == 0)
             return;
@@ -146,14 +155,7 @@ public class ShopManager : MonoBehaviour
     /// </summary>
     internal void ShuffleSkyline(BackgroundParallax current)
     {
-        List<SkylineShopItem> unlocked = new List<SkylineShopItem>();
-        for (int i = 0; i < skylines.Count; i++)
-        {
-            if (!skylines[i].isLocked && skylines[i].name != "COMING SOON")
-            {
-                unlocked.Add(skylines[i]);
-            }
-        }
+        List<SkylineShopItem> unlocked = GetSkylines(false);
 
         if (unlocked.Count > 1)
         {
