@@ -68,7 +68,7 @@ public class CustomizedFireworkPattern
     internal void Validate ()
     {
         //if customized fireworkpattern not valid, revert to default values!
-        if (pattern == FireworkPattern.None || numberOfFireworks == 0 || fireworkOrder.Count == 0)
+        if (pattern == FireworkPattern.None || numberOfFireworks <= 0 || fireworkOrder.Count == 0)
         {
             // An invalid pattern collapses to a single firework, keeping the first listed type, or
             // Normal if the list is empty.

@@ -58,9 +58,8 @@ public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHa
             moving = true;
 
             // Example: x = -530 with 300-wide pages gives -1.77, rounded to page -2, target -600.
-            // Rounding pageWidth as well makes widths that are not whole numbers drift.
             float position = content.anchoredPosition.x / pageWidth;
-            int rnd = Mathf.RoundToInt(position) * Mathf.RoundToInt(pageWidth);       
+            float rnd = Mathf.RoundToInt(position) * pageWidth;       
 
             // Stops the ScrollRect's inertia so it does not fight the tween over anchoredPosition.
             myScrollRect.StopMovement();

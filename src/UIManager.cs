@@ -272,7 +272,7 @@ public class UIManager : MonoBehaviour
 		levelUpOutline.DOFade(0, 1.6f).SetDelay(0.8f);
 
 		//Floating text
-		levelUpText.rectTransform.DOAnchorPosY(levelUpText.transform.position.y + 300, 2.4f).SetEase(Ease.Linear).SetDelay(0.75f).OnComplete(() => {
+		levelUpText.rectTransform.DOAnchorPosY(levelUpText.rectTransform.anchoredPosition.y + 300, 2.4f).SetEase(Ease.Linear).SetDelay(0.75f).OnComplete(() => {
 			levelUpText.rectTransform.DOAnchorPosY(0, 0f);
 			levelUpText.transform.DOScale(0.8f, 0f);
 		});
