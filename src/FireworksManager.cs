@@ -59,7 +59,7 @@ public class FireworksManager : MonoBehaviour
     float perfectHitTimer = 30f;
     float activeFireworkCheckTimer;
     bool levelUp;
-    float levelUpTimerbefor = 1.4f;
+    float levelUpTimerBefore = 1.4f;
     float levelUpTimerAfter = 2.4f;
     bool spawnedLevelUpFirework;
 
@@ -92,7 +92,7 @@ public class FireworksManager : MonoBehaviour
         perfectHitThreshold = GetPerfectHitThreshold();
         levelUp = false;
         spawnedLevelUpFirework = false;
-        levelUpTimerbefor = 1.4f;
+        levelUpTimerBefore = 1.4f;
         levelUpTimerAfter = 2.4f;
     }
 
@@ -117,7 +117,7 @@ public class FireworksManager : MonoBehaviour
     void UpdatePerfectHitTimer()
     {
         // Counts down the window in which perfect hits are tallied; see the rules below.
-        perfectHitTimer -= Time.deltaTime * 1f;
+        perfectHitTimer -= Time.deltaTime;
 
         if (perfectHitTimer <= 0f)
         {
@@ -168,8 +168,8 @@ public class FireworksManager : MonoBehaviour
 
     void UpdateSpawnTimer()
     {
-        spawnTimer -= Time.deltaTime * 1f;
-        activeFireworkCheckTimer -= Time.deltaTime * 1f;
+        spawnTimer -= Time.deltaTime;
+        activeFireworkCheckTimer -= Time.deltaTime;
         if (!levelUp && spawnTimer <= 0f)
         {
             spawnTimer = timeBetweenSpawns;
@@ -177,9 +177,9 @@ public class FireworksManager : MonoBehaviour
         }
         else if (levelUp && !CheckActiveFireworks())
         {
-            levelUpTimerbefor -= Time.deltaTime * 1f;
-            levelUpTimerAfter -= Time.deltaTime * 1f;
-            if(levelUpTimerbefor <= 0f && !spawnedLevelUpFirework)
+            levelUpTimerBefore -= Time.deltaTime;
+            levelUpTimerAfter -= Time.deltaTime;
+            if(levelUpTimerBefore <= 0f && !spawnedLevelUpFirework)
             {
                 levelUpParticleEffect.Play();
                 // Random.Range with ints excludes the upper bound, so this picks sound 1, 2 or 3.
@@ -198,7 +198,7 @@ public class FireworksManager : MonoBehaviour
                 // Both timers and flags are reset so the next LevelUp call replays the full
                 // sequence.
                 levelUpTimerAfter = 2.4f;
-                levelUpTimerbefor = 1.4f;
+                levelUpTimerBefore = 1.4f;
                 levelUp = false;
                 spawnedLevelUpFirework = false;
             }
@@ -360,8 +360,7 @@ public class FireworksManager : MonoBehaviour
             // A Random type becomes a Coin about 20% of the time and otherwise a Normal firework.
             if(f.type == FireworkType.Random)
             {
-                float rand1 = Random.Range(0f, 100f);
-                if(rand1 > 80f)
+                if(Random.Range(0f, 100f) > 80f)
                 {
                     f.type = FireworkType.Coin;
                 }
@@ -374,19 +373,19 @@ public class FireworksManager : MonoBehaviour
             {
                 delay = 0.2f * i;
             }
-            float xVel = 0f;
-            float yVel = -12f;
+            float xPos = 0f;
+            float yPos = -12f;
 
             if (pattern == FireworkPattern.Shape_A)
             {
                 // This spreads the fireworks evenly from -horizontalSpacing to +horizontalSpacing.
                 // For example, a spacing of 3 with count 5 gives x = -3, -1.5, 0, 1.5, 3.
-                xVel = -horizontalSpacing + i * (horizontalSpacing * 2 / (count - 1));
+                xPos = -horizontalSpacing + i * (horizontalSpacing * 2 / (count - 1));
                 // Speed drops by one per step away from the centre, so the middle firework flies
                 // highest. With count 5 and maxVel 17.5 the speeds are 15.5, 16.5, 17.5, 16.5,
                 // 15.5, plus the shared random offset.
-                f.Fire(0f, maxVel - Mathf.Abs((i - ((count - 1) / 2f ))) + vel, 0f);
-                f.transform.position = new Vector2(xVel, yVel);
+                f.Fire(0f, maxVel - Mathf.Abs(i - (count - 1) / 2f) + vel, 0f);
+                f.transform.position = new Vector2(xPos, yPos);
                 // Each firework adds to the wait before the next spawn. Larger patterns therefore
                 // delay the next one longer, by 0.05 * (0+1+...+(count-1)) here.
                 spawnTimer += 0.05f * i;
@@ -405,37 +404,37 @@ public class FireworksManager : MonoBehaviour
                     val = incr += 1;
                 }
 
-                xVel = -horizontalSpacing + i * (horizontalSpacing * 2 / (count - 1));
+                xPos = -horizontalSpacing + i * (horizontalSpacing * 2 / (count - 1));
                 f.Fire(0f, maxVel - val + vel, 0f);
-                f.transform.position = new Vector2(xVel, yVel);
+                f.transform.position = new Vector2(xPos, yPos);
                 spawnTimer += 0.05f * i;
             }
             else if (pattern == FireworkPattern.Fan)
             {
-                float fanSpreadScale = -fanSpread + i * (fanSpread * 2 / (count - 1));
-                f.Fire(fanSpreadScale, maxVel - Mathf.Abs((i - ((count - 1) / 2f))) + vel, delay);
+                float xDir = -fanSpread + i * (fanSpread * 2 / (count - 1));
+                f.Fire(xDir, maxVel - Mathf.Abs(i - (count - 1) / 2f) + vel, delay);
                 f.transform.position = new Vector2(0f, -12f);
                 spawnTimer += 0.11f * i;
             }
             else if (pattern == FireworkPattern.DiagonalLeft)
             {
-                xVel = -horizontalSpacing + i * (horizontalSpacing * 2 / (count - 1));
+                xPos = -horizontalSpacing + i * (horizontalSpacing * 2 / (count - 1));
                 f.Fire(0f, maxVel - i + vel, 0f);
-                f.transform.position = new Vector2(xVel, yVel);
+                f.transform.position = new Vector2(xPos, yPos);
                 spawnTimer += 0.045f * i;
             }
             else if (pattern == FireworkPattern.DiagonalRight)
             {
-                xVel = -horizontalSpacing + i * (horizontalSpacing * 2 / (count - 1));
-                f.Fire(0f, maxVel - Mathf.Abs((i - (count - 1))) + vel, 0f);
-                f.transform.position = new Vector2(xVel, yVel);
+                xPos = -horizontalSpacing + i * (horizontalSpacing * 2 / (count - 1));
+                f.Fire(0f, maxVel - Mathf.Abs(i - (count - 1)) + vel, 0f);
+                f.transform.position = new Vector2(xPos, yPos);
                 spawnTimer += 0.06f * i;
             }
             else if (pattern == FireworkPattern.Horizontal)
             {
-                xVel = -horizontalSpacing + i * (horizontalSpacing * 2 / (count - 1));
+                xPos = -horizontalSpacing + i * (horizontalSpacing * 2 / (count - 1));
                 f.Fire(0f, 16.5f + vel, 0f);
-                f.transform.position = new Vector2(xVel, yVel);
+                f.transform.position = new Vector2(xPos, yPos);
                 spawnTimer += 0.07f * i;
             }
             else if (pattern == FireworkPattern.Burst)
@@ -447,24 +446,24 @@ public class FireworksManager : MonoBehaviour
             else if(pattern == FireworkPattern.Shape_S)
             {
                 // The sine is shifted by one step so the first firework starts at x = 0.
-                xVel = Mathf.Sin((8f / count) * i - 8f / count) * -2f;
+                xPos = Mathf.Sin((8f / count) * i - 8f / count) * -2f;
                 f.Fire(0f, maxVel - (i * 0.66f), 0.15f * i);
-                f.transform.position = new Vector2(xVel, yVel);
+                f.transform.position = new Vector2(xPos, yPos);
                 spawnTimer += 0.05f * i;
             }
             else if (pattern == FireworkPattern.Shape_Reverse_S)
             {
-                xVel = Mathf.Sin(i) * 2f;
+                xPos = Mathf.Sin(i) * 2f;
                 f.Fire(0f,maxVel - (i * 0.66f), 0.15f * i);
-                f.transform.position = new Vector2(xVel, yVel);
+                f.transform.position = new Vector2(xPos, yPos);
                 spawnTimer += 0.05f * i;
             }
             else if(pattern == FireworkPattern.Shape_Wave)
             {
-                xVel = -waveSpacing + i * (waveSpacing * 2 / (count - 1));
+                xPos = -waveSpacing + i * (waveSpacing * 2 / (count - 1));
                 f.Fire(0f, 16.5f + vel, i * 0.05f);
                 // The height follows a sine across the row, lowered by 8/count.
-                f.transform.position = new Vector2(xVel, yVel + Mathf.Sin(8f / count * i) - (8f / count));
+                f.transform.position = new Vector2(xPos, yPos + Mathf.Sin(8f / count * i) - (8f / count));
                 spawnTimer += 0.065f * i;
             }
             else if (pattern == FireworkPattern.Circle_6)
@@ -479,7 +478,7 @@ public class FireworksManager : MonoBehaviour
                 positions.Add(new Vector2(-2f, -13f));
                 positions.Add(new Vector2(-2f, -11f));
                 f.Fire(0f, 16.5f + vel, 0f);
-                f.transform.position = new Vector2(positions[i].x, positions[i].y);
+                f.transform.position = positions[i];
                 spawnTimer += 0.05f * i;
             }
             else if (pattern == FireworkPattern.Circle_8)
@@ -494,7 +493,7 @@ public class FireworksManager : MonoBehaviour
                 positions.Add(new Vector2(-3f, -13f));
                 positions.Add(new Vector2(-2f, -11f));
                 f.Fire(0f, 16.5f + vel, 0f);
-                f.transform.position = new Vector2(positions[i].x, positions[i].y);
+                f.transform.position = positions[i];
                 spawnTimer += 0.05f * i;
             }
             else if (pattern == FireworkPattern.Spiral_8)
@@ -509,7 +508,7 @@ public class FireworksManager : MonoBehaviour
                 positions.Add(new Vector2(-2f, -7f));
                 positions.Add(new Vector2(2f, -6f));
                 f.Fire(0f, 14f + vel, 0f);
-                f.transform.position = new Vector2(positions[i].x, positions[i].y);
+                f.transform.position = positions[i];
                 spawnTimer += 0.05f * i;
             }
             else if(pattern == FireworkPattern.Show_5)
@@ -522,7 +521,7 @@ public class FireworksManager : MonoBehaviour
                 positions.Add(new Vector2(0f, -14f));
                 // Each later firework launches 0.5s after the previous one and 0.5 faster.
                 f.Fire(0f, 16f + (i * 0.5f) + vel, i * 0.5f);
-                f.transform.position = new Vector2(positions[i].x, positions[i].y);
+                f.transform.position = positions[i];
                 // A flat 0.6s is added per firework, so 5 fireworks add 3s.
                 spawnTimer += 0.6f;
             }
@@ -539,7 +538,7 @@ public class FireworksManager : MonoBehaviour
                 positions.Add(new Vector2(-1f, -14f));
                 positions.Add(new Vector2(2f, -14f));
                 f.Fire(0f, 16f + vel, i * 0.5f);
-                f.transform.position = new Vector2(positions[i].x, positions[i].y);
+                f.transform.position = positions[i];
                 spawnTimer += 0.6f;
             }
             else if(pattern == FireworkPattern.Lightning_7)
@@ -553,7 +552,7 @@ public class FireworksManager : MonoBehaviour
                 positions.Add(new Vector2(-2f, -15f));
                 positions.Add(new Vector2(0f, -17f));
                 f.Fire(0f, 16.5f, i * 0.1f);
-                f.transform.position = new Vector2(positions[i].x, positions[i].y);
+                f.transform.position = positions[i];
                 spawnTimer += 0.2f * i;
             }
             else if (pattern == FireworkPattern.Diagonal_Flipped_6)
@@ -565,8 +564,8 @@ public class FireworksManager : MonoBehaviour
                 positions.Add(new Vector2(3f, -11f));
                 positions.Add(new Vector2(0f, -11f));
                 positions.Add(new Vector2(-3f, -11f));
-                f.Fire(0f, 17f - i * 1f + vel, i * 0.3f);
-                f.transform.position = new Vector2(positions[i].x, positions[i].y);
+                f.Fire(0f, 17f - i + vel, i * 0.3f);
+                f.transform.position = positions[i];
                 spawnTimer += 0.12f * i;
             }
             else if (pattern == FireworkPattern.Diagonal_Flipped_9)
@@ -581,8 +580,8 @@ public class FireworksManager : MonoBehaviour
                 positions.Add(new Vector2(3f, -12f));
                 positions.Add(new Vector2(0f, -12f));
                 positions.Add(new Vector2(-3f, -12f));
-                f.Fire(0f, 18f - i * 1f + vel, i * 0.3f);
-                f.transform.position = new Vector2(positions[i].x, positions[i].y);
+                f.Fire(0f, 18f - i + vel, i * 0.3f);
+                f.transform.position = positions[i];
                 spawnTimer += 0.12f * i;
             }
             else if (pattern == FireworkPattern.Diagonal_6)
@@ -594,8 +593,8 @@ public class FireworksManager : MonoBehaviour
                 positions.Add(new Vector2(-3f, -11f));
                 positions.Add(new Vector2(0f, -11f));
                 positions.Add(new Vector2(3f, -11f));
-                f.Fire(0f, 17f - i * 1f + vel, i * 0.3f);
-                f.transform.position = new Vector2(positions[i].x, positions[i].y);
+                f.Fire(0f, 17f - i + vel, i * 0.3f);
+                f.transform.position = positions[i];
                 spawnTimer += 0.12f * i;
             }
             else if (pattern == FireworkPattern.Diagonal_9)
@@ -610,8 +609,8 @@ public class FireworksManager : MonoBehaviour
                 positions.Add(new Vector2(-3f, -12f));
                 positions.Add(new Vector2(0f, -12f));
                 positions.Add(new Vector2(3f, -12f));
-                f.Fire(0f, 18f - i * 1f, i * 0.3f);
-                f.transform.position = new Vector2(positions[i].x, positions[i].y);
+                f.Fire(0f, 18f - i, i * 0.3f);
+                f.transform.position = positions[i];
                 spawnTimer += 0.12f * i;
             }
             else if (pattern == FireworkPattern.Low_High_6)
@@ -634,7 +633,7 @@ public class FireworksManager : MonoBehaviour
                     f.Fire(0f, 17f + vel, 0f);
                 }
 
-                f.transform.position = new Vector2(positions[i].x, positions[i].y);
+                f.transform.position = positions[i];
                 spawnTimer += 0.06f * i;
             }
             else if (pattern == FireworkPattern.Show_Rotated_6)
@@ -657,7 +656,7 @@ public class FireworksManager : MonoBehaviour
                 {
                     f.Fire(1.25f, 16f + (i * 0.5f) + vel, i * 0.5f);
                 }
-                f.transform.position = new Vector2(positions[i].x, positions[i].y);
+                f.transform.position = positions[i];
                 spawnTimer += 0.5f;
             }
             f.myIndicator = indicator.GetComponent<Image>();
@@ -779,12 +778,12 @@ public class FireworksManager : MonoBehaviour
         scoreLabel.transform.position = position;
         // Appending "" turns a null text into an empty string.
         scoreLabel.GetComponent<ScoreLabel>().SetText(text+"", color);
-        // Returnlabel is passed as the callback so the label goes back to labelPool when it
+        // ReturnLabel is passed as the callback so the label goes back to labelPool when it
         // finishes.
-        scoreLabel.GetComponent<ScoreLabel>().ShowLabel(Returnlabel, labelStatic);
+        scoreLabel.GetComponent<ScoreLabel>().ShowLabel(ReturnLabel, labelStatic);
     }
 
-    void Returnlabel(ScoreLabel label)
+    void ReturnLabel(ScoreLabel label)
     {
         labelPool.ReturnToPool(label.gameObject);
     }
