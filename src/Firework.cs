@@ -244,8 +244,8 @@ public class Firework : MonoBehaviour
 		}
 		else
 		{
-			this.xDirection = UnityEngine.Random.Range (-2.8f, 2.8f);
-			this.yVelocity = UnityEngine.Random.Range (15f, 19f);			
+			this.xDirection = Random.Range (-2.8f, 2.8f);
+			this.yVelocity = Random.Range (15f, 19f);			
 		}
 
 		myRigidbody.bodyType = RigidbodyType2D.Dynamic;

@@ -18,7 +18,7 @@ public class DifficultyLevel
     internal void Validate (int index)
     {
         //update difficulty name
-        name = "Level "+(index)+" | " + perfectThreshold;
+        name = "Level "+index+" | " + perfectThreshold;
 
         // An empty array gets one default pattern so GetRandomPattern always has something to
         // pick.
@@ -97,7 +97,7 @@ public class CustomizedFireworkPattern
                 fireworkOrder.Add (FireworkType.Normal);
             }
 
-            //strip fireworkOrder in cse it contains more entries than demanded in numberOfFireworks
+            //strip fireworkOrder in case it contains more entries than demanded in numberOfFireworks
             for (int i = 0; i < fireworkOrder.Count; i++)
             {
                 if (i > (numberOfFireworks-1))

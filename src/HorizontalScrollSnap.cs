@@ -59,12 +59,12 @@ public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHa
 
             // Example: x = -530 with 300-wide pages gives -1.77, rounded to page -2, target -600.
             float position = content.anchoredPosition.x / pageWidth;
-            float rnd = Mathf.RoundToInt(position) * pageWidth;       
+            float closestPageX = Mathf.RoundToInt(position) * pageWidth;       
 
             // Stops the ScrollRect's inertia so it does not fight the tween over anchoredPosition.
             myScrollRect.StopMovement();
             // The shared id lets OnBeginDrag kill this tween when a new drag starts.
-            content.DOAnchorPosX(rnd, 0.2f).SetEase(Ease.InOutSine).OnComplete(() => { reachedPage = true; moving = false;ShopManager.Instance.UpdateSelected();}).SetId("MoveToPage");
+            content.DOAnchorPosX(closestPageX, 0.2f).SetEase(Ease.InOutSine).OnComplete(() => { reachedPage = true; moving = false;ShopManager.Instance.UpdateSelected();}).SetId("MoveToPage");
         }
     }
 
@@ -74,7 +74,7 @@ public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHa
         if (pageNumber > pageCount)
             pageNumber = pageCount;
 
-        float horizontalScrollPosition = (pageNumber) * pageWidth;
+        float horizontalScrollPosition = pageNumber * pageWidth;
 
         reachedPage = false;
         moving = true;

@@ -6,15 +6,10 @@ public class InputManager : MonoBehaviour
 {   
     public TrailRenderer[] inputTrails;    
 
-    void Start()
-    {
-
-    }
-
     void Update()
     {
         // Taps pop fireworks while playing, or during the tutorial only while it waits for a tap.
-        if(GameManager.Instance.currentState == GameState.Playing && GameManager.Instance.currentState != GameState.Tutorial || GameManager.Instance.currentState == GameState.Tutorial && TutorialManager.Instance.waitForTap)
+        if(GameManager.Instance.currentState == GameState.Playing || GameManager.Instance.currentState == GameState.Tutorial && TutorialManager.Instance.waitForTap)
         {
             if(Input.touchCount > 0)
             {
@@ -63,10 +58,10 @@ public class InputManager : MonoBehaviour
 
     private bool IsPointerOverUIObject()
     {
-        PointerEventData eventDataCurrentPosition = new PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+        PointerEventData eventDataCurrentPosition = new PointerEventData(EventSystem.current);
         eventDataCurrentPosition.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
         List<RaycastResult> results = new List<RaycastResult>();
-        UnityEngine.EventSystems.EventSystem.current.RaycastAll(eventDataCurrentPosition, results);
+        EventSystem.current.RaycastAll(eventDataCurrentPosition, results);
         return results.Count > 0;
     }
 }

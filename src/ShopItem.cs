@@ -39,7 +39,7 @@ public class ShopItem : MonoBehaviour
 
     private void Update()
     {
-        //Scale & Transpatency effect
+        //Scale & Transparency effect
         Vector3 direction = Vector3.zero - transform.position;
 
         // Scale falls as the item's direction from the world origin turns horizontal. At

@@ -386,8 +386,8 @@ public class UIManager : MonoBehaviour
 		progressSliderIncrease.value = current;
 
 		// diffLevel is zero-based, so level 0 shows "1" as current and "2" as next.
-		currentLevelNr.text = (FireworksManager.Instance.diffLevel + 1f).ToString();
-		nextLevelNr.text = (FireworksManager.Instance.diffLevel + 2f).ToString();
+		currentLevelNr.text = (FireworksManager.Instance.diffLevel + 1).ToString();
+		nextLevelNr.text = (FireworksManager.Instance.diffLevel + 2).ToString();
 	}
 
     bool showingShop;
