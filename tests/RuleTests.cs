@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules, branches and error paths the jobs rest on, related cases grouped.</summary>
+/// <summary>The rules, branches and error paths the game rests on, related cases grouped.</summary>
 public class RuleTests : GameTest
 {
     FireworksManager fireworks { get { return FireworksManager.Instance; } }

@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One short test for each job of the game, run as the start runs it.</summary>
-public class JobTests : GameTest
+/// <summary>One short test for each thing the game does, run as the start runs it.</summary>
+public class GameplayTests : GameTest
 {
     [Fact]
     public void LaunchShowsTheMainMenuWithSavedCoinsAndHighscore()
