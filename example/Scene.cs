@@ -42,8 +42,8 @@ public static class Scene
 
         RectTransform canvas = Child("Canvas", null);
         UIManager ui = BuildUI(canvas);
-        FireworksManager fireworks = BuildFireworks(managers, canvas);
-        ShopManager shop = BuildShop(managers, ui);
+        BuildFireworks(managers, canvas);
+        BuildShop(managers, ui);
 
         TutorialManager tutorial = managers.AddComponent<TutorialManager>();
         tutorial.hints = new[] { "TAP THE FIREWORK AT THE TOP", "THE SLOWER IT MOVES, THE MORE POINTS", "DON'T LET ANY FALL BACK" };
@@ -105,7 +105,7 @@ public static class Scene
         return ui;
     }
 
-    static FireworksManager BuildFireworks(GameObject managers, RectTransform canvas)
+    static void BuildFireworks(GameObject managers, RectTransform canvas)
     {
         FireworksManager fireworks = managers.AddComponent<FireworksManager>();
         fireworks.levels = new[]
@@ -136,7 +136,6 @@ public static class Scene
         label.AddComponent<ScoreLabel>();
         label.AddComponent<Outline>();
         fireworks.labelPool = Pool("labelPool", label, canvas, 5);
-        return fireworks;
     }
 
     static GameObject FireworkPrefab()
@@ -167,7 +166,7 @@ public static class Scene
         return prefab;
     }
 
-    static ShopManager BuildShop(GameObject managers, UIManager ui)
+    static void BuildShop(GameObject managers, UIManager ui)
     {
         ShopManager shop = managers.AddComponent<ShopManager>();
         shop.price = 200;
@@ -209,7 +208,6 @@ public static class Scene
             shop.skylineShopItems.Add(item);
         }
         ui.currentBackground = shop.skylines[0].parallax;
-        return shop;
     }
 
     static BackgroundParallax Parallax(string name, Transform parent, bool active)
